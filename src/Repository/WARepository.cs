@@ -1,0 +1,95 @@
+using System;
+using System.Data.Entity;
+using System.Linq;
+using System.Security.Principal;
+
+namespace Torravan.Data.Repository
+{
+    /// <summary>
+    /// Same operations as Repository, each run while impersonating the given Windows account so
+    /// database access uses that user's credentials.
+    /// </summary>
+    public class WARepository<T> where T : class
+    {
+        private WindowsIdentity _windowsIdentity;
+        protected readonly DbContext _dbContext;
+        protected readonly DbSet<T> _dbSet;
+        public WARepository(DbContext context, WindowsIdentity identityContext)
+        {
+            try
+            {
+                _dbContext = context;
+                _dbSet = _dbContext.Set<T>();
+                _windowsIdentity = identityContext;
+            }
+            catch (Exception ex)
+            {
+
+                throw ex;
+            }
+        }
+
+        /// <summary>
+        /// Only builds a query here. Nothing is read from the database inside this method.
+        /// </summary>
+        public IQueryable<T> GetEntities()
+        {
+            var wic = _windowsIdentity.Impersonate();
+            var results = _dbSet.AsQueryable();
+            wic.Undo();
+            return results;
+        }
+
+        public virtual T GetById(object id)
+        {
+            var wic = _windowsIdentity.Impersonate();
+            var result = _dbSet.Find(id);
+            wic.Undo();
+            wic.Dispose();
+            return result;
+        }
+
+        public void Insert(T entity)
+        {
+            // Impersonation spans both Add and SaveChanges so the insert is sent under the given
+            // account.
+            var wic = _windowsIdentity.Impersonate();
+            var dbEntity = _dbSet.Add(entity);
+            _dbContext.SaveChanges();
+            wic.Undo();
+        }
+
+        public virtual void Delete(object id)
+        {
+            // Delete(T) impersonates again inside this scope, and its Undo runs before this one.
+            var wic = _windowsIdentity.Impersonate();
+            T existing = _dbSet.Find(id);
+            Delete(existing);
+            wic.Undo();
+        }
+
+        public void Delete(T entity)
+        {
+            // Same attach-before-remove rule as Repository.Delete.
+            var wic = _windowsIdentity.Impersonate();
+            if (_dbContext.Entry(entity).State == EntityState.Detached)
+            {
+                _dbSet.Attach(entity);
+            }
+            _dbSet.Remove(entity);
+            _dbContext.SaveChanges();
+            wic.Undo();
+        }
+
+        public void Update(T entity)
+        {
+            // Every mapped column is written, as in Repository.Update.
+            var wic = _windowsIdentity.Impersonate();
+            var dbEntityEntry = _dbContext.Entry(entity);
+            _dbSet.Attach(entity);
+            dbEntityEntry.State = EntityState.Modified;
+            _dbContext.SaveChanges();
+            wic.Undo();
+        }
+    }
+}
