@@ -7,7 +7,7 @@ namespace Torravan.Data.Repository
     /// Generic repository over one entity set of the supplied context. Every write calls
     /// SaveChanges at once, so each call is its own save.
     /// </summary>
-    public class Repository<T> : IDisposable where T : class
+    public class Repository<T> : IRepository<T>, IDisposable where T : class
     {
         protected readonly DbContext _dbContext;
         protected readonly DbSet<T> _dbSet;

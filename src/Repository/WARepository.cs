@@ -9,7 +9,7 @@ namespace Torravan.Data.Repository
     /// Same operations as Repository, each run while impersonating the given Windows account so
     /// database access uses that user's credentials.
     /// </summary>
-    public class WARepository<T> where T : class
+    public class WARepository<T> : IRepository<T> where T : class
     {
         private WindowsIdentity _windowsIdentity;
         protected readonly DbContext _dbContext;
