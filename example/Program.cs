@@ -6,9 +6,6 @@ using Torravan.Data.Repository;
 
 namespace Torravan.Data.Example
 {
-    /// <summary>
-    /// The caller's part: dotnet run --project example -- notes.db [account]
-    /// </summary>
     public static class Program
     {
         public static void Main(string[] args)

@@ -1,5 +1,7 @@
 using System;
+using System.Data.Entity.Core;
 using System.Data.Entity.Infrastructure;
+using System.Diagnostics;
 using System.IO;
 using System.Security.Principal;
 using Torravan.Data.Example;
@@ -40,17 +42,22 @@ namespace Torravan.Data.Tests
         [Fact]
         public void TheGivenAccountIsUsed()
         {
-            using (var context = new NotesContext(RepositoryTests.NewFile()))
+            string path = RepositoryTests.NewFile();
+            void Refused<E>(Action call) where E : Exception
             {
-                IRepository<Note> repository = new WARepository<Note>(context, new WindowsIdentity("nobody"));
-                try
-                {
-                    Assert.Throws<DbUpdateException>(() => repository.Insert(new Note { Title = "a" }));
-                }
-                finally
-                {
-                    WindowsIdentity.Impersonate(IntPtr.Zero);
-                }
+                Assert.Throws<E>(call);
+                Assert.Equal(Environment.UserName, WindowsIdentity.GetCurrent().Name);
+            }
+            using (var context = new NotesContext(path))
+            {
+                var repository = new WARepository<Note>(context, new WindowsIdentity("nobody"));
+                Refused<DbUpdateException>(() => repository.Insert(new Note { Title = "a" }));
+                Refused<DbUpdateException>(() => repository.Update(new Note { Id = 1 }));
+                Refused<DbUpdateException>(() => repository.Delete(new Note { Id = 2 }));
+                repository.Delete(3);
+                Process.Start("chmod", "600 " + path).WaitForExit();
+                Refused<EntityException>(() => repository.GetEntities());
+                Refused<EntityException>(() => repository.GetById(3));
             }
         }
     }

@@ -47,7 +47,10 @@ namespace Torravan.Data.Repository
         public virtual void Delete(object id)
         {
             T existing = _dbSet.Find(id);
-            Delete(existing);
+            if (existing != null)
+            {
+                Delete(existing);
+            }
         }
 
         /// <summary>

@@ -30,66 +30,74 @@ namespace Torravan.Data.Repository
         }
 
         /// <summary>
-        /// Only builds a query here. Nothing is read from the database inside this method.
+        /// Reads the whole set here, under the given account, untracked; callers refine it in memory.
         /// </summary>
         public IQueryable<T> GetEntities()
         {
-            var wic = _windowsIdentity.Impersonate();
-            var results = _dbSet.AsQueryable();
-            wic.Undo();
-            return results;
+            using (_windowsIdentity.Impersonate())
+            {
+                var results = _dbSet.AsNoTracking().ToList().AsQueryable();
+                return results;
+            }
         }
 
         public virtual T GetById(object id)
         {
-            var wic = _windowsIdentity.Impersonate();
-            var result = _dbSet.Find(id);
-            wic.Undo();
-            wic.Dispose();
-            return result;
+            using (_windowsIdentity.Impersonate())
+            {
+                var result = _dbSet.Find(id);
+                return result;
+            }
         }
 
         public void Insert(T entity)
         {
             // Impersonation spans both Add and SaveChanges so the insert is sent under the given
             // account.
-            var wic = _windowsIdentity.Impersonate();
-            var dbEntity = _dbSet.Add(entity);
-            _dbContext.SaveChanges();
-            wic.Undo();
+            using (_windowsIdentity.Impersonate())
+            {
+                var dbEntity = _dbSet.Add(entity);
+                _dbContext.SaveChanges();
+            }
         }
 
         public virtual void Delete(object id)
         {
             // Delete(T) impersonates again inside this scope, and its Undo runs before this one.
-            var wic = _windowsIdentity.Impersonate();
-            T existing = _dbSet.Find(id);
-            Delete(existing);
-            wic.Undo();
+            using (_windowsIdentity.Impersonate())
+            {
+                T existing = _dbSet.Find(id);
+                if (existing != null)
+                {
+                    Delete(existing);
+                }
+            }
         }
 
         public void Delete(T entity)
         {
             // Same attach-before-remove rule as Repository.Delete.
-            var wic = _windowsIdentity.Impersonate();
-            if (_dbContext.Entry(entity).State == EntityState.Detached)
+            using (_windowsIdentity.Impersonate())
             {
-                _dbSet.Attach(entity);
+                if (_dbContext.Entry(entity).State == EntityState.Detached)
+                {
+                    _dbSet.Attach(entity);
+                }
+                _dbSet.Remove(entity);
+                _dbContext.SaveChanges();
             }
-            _dbSet.Remove(entity);
-            _dbContext.SaveChanges();
-            wic.Undo();
         }
 
         public void Update(T entity)
         {
             // Every mapped column is written, as in Repository.Update.
-            var wic = _windowsIdentity.Impersonate();
-            var dbEntityEntry = _dbContext.Entry(entity);
-            _dbSet.Attach(entity);
-            dbEntityEntry.State = EntityState.Modified;
-            _dbContext.SaveChanges();
-            wic.Undo();
+            using (_windowsIdentity.Impersonate())
+            {
+                var dbEntityEntry = _dbContext.Entry(entity);
+                _dbSet.Attach(entity);
+                dbEntityEntry.State = EntityState.Modified;
+                _dbContext.SaveChanges();
+            }
         }
     }
 }
