@@ -40,7 +40,7 @@ namespace Torravan.Data.Repository
         /// </summary>
         public void Insert(T entity)
         {
-            var dbEntity = _dbSet.Add(entity);
+            _dbSet.Add(entity);
             _dbContext.SaveChanges();
         }
 

@@ -56,7 +56,7 @@ namespace Torravan.Data.Repository
             // account.
             using (_windowsIdentity.Impersonate())
             {
-                var dbEntity = _dbSet.Add(entity);
+                _dbSet.Add(entity);
                 _dbContext.SaveChanges();
             }
         }
