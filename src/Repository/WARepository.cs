@@ -36,8 +36,7 @@ namespace Torravan.Data.Repository
         {
             using (_windowsIdentity.Impersonate())
             {
-                var results = _dbSet.AsNoTracking().ToList().AsQueryable();
-                return results;
+                return _dbSet.AsNoTracking().ToList().AsQueryable();
             }
         }
 
@@ -45,8 +44,7 @@ namespace Torravan.Data.Repository
         {
             using (_windowsIdentity.Impersonate())
             {
-                var result = _dbSet.Find(id);
-                return result;
+                return _dbSet.Find(id);
             }
         }
 
